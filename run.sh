@@ -28,6 +28,7 @@ su postgres -s /bin/sh -c "$PGBIN/pg_ctl -D '$RUN/pgdata' -l '$RUN/pgdata/log' -
 if [ "$new" = 1 ]; then
   psql() { command psql -h /tmp -p $PGPORT -U postgres -v ON_ERROR_STOP=1 -q "$@"; }
   psql -c "create role crm login password 'crm'" -c "grant pg_read_server_files to crm" -c "create database backoffice owner crm"
+  psql -d backoffice -c "grant execute on function pg_read_file(text) to crm"
   for f in "$ROOT/stubs/SqlServer/tsql.sql" "$ROOT"/db/*.sql; do
     psql -d backoffice -c "set role crm" -f "$f" >/dev/null
   done

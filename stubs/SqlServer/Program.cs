@@ -212,6 +212,7 @@ class Session
         }
         catch (Exception e)
         {
+            Console.Error.WriteLine("batch failed: " + Message(e) + "\n  " + sql);
             t = new Tokens();
             t.Error(50000, 16, Message(e));
             t.Done(0x02, 0, 0);
@@ -287,6 +288,7 @@ class Session
         }
         catch (Exception e)
         {
+            Console.Error.WriteLine("procedure " + proc + " failed: " + Message(e));
             try { tx?.Rollback(); } catch { }
             t = new Tokens();
             t.Error(50000, 16, Message(e));
