@@ -5,6 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Text;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -87,26 +89,25 @@ namespace DevExpress.Web.ASPxGridView
             base.PerformDataBinding(data);
         }
 
-        protected override int CreateChildControls(IEnumerable dataSource, bool dataBinding)
+        private string FilterRowHtml()
         {
-            int count = base.CreateChildControls(dataSource, dataBinding);
-            if (FilterRowShown && Controls.Count > 0 && BoundView != null)
+            StringBuilder sb = new StringBuilder("<tr>");
+            int cells = Columns.Count > 0 ? Columns.Count : BoundView.Table.Columns.Count;
+            for (int i = 0; i < cells; i++)
             {
-                Table table = (Table)Controls[0];
-                TableRow row = new TableRow();
-                int cells = Columns.Count > 0 ? Columns.Count : BoundView.Table.Columns.Count;
-                for (int i = 0; i < cells; i++)
-                {
-                    int column = Columns.Count > 0 ? BoundView.Table.Columns.IndexOf(((BoundField)Columns[i]).DataField) : i;
-                    TableCell cell = new TableCell();
-                    if (i == 0) cell.Controls.Add(new LiteralControl("<input type=\"hidden\" name=\"" + UniqueID + "$filterrow\" value=\"1\" />"));
-                    cell.Controls.Add(new LiteralControl("<input type=\"text\" name=\"" + UniqueID + "$filter$" + column + "\" value=\""
-                        + System.Web.HttpUtility.HtmlAttributeEncode(FilterText(column)) + "\" onchange=\"this.form.submit()\" />"));
-                    row.Cells.Add(cell);
-                }
-                table.Rows.AddAt(ShowHeader ? 1 : 0, row);
+                int column = Columns.Count > 0 ? BoundView.Table.Columns.IndexOf(((BoundField)Columns[i]).DataField) : i;
+                sb.Append("<td>");
+                if (i == 0) sb.Append("<input type=\"hidden\" name=\"" + UniqueID + "$filterrow\" value=\"1\" />");
+                sb.Append("<input type=\"text\" name=\"" + UniqueID + "$filter$" + column + "\" value=\""
+                    + HttpUtility.HtmlAttributeEncode(FilterText(column)) + "\" onchange=\"this.form.submit()\" /></td>");
             }
-            return count;
+            return sb.Append("</tr>").ToString();
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (FilterRowShown && Page.IsPostBack) RequiresDataBinding = true; // the filter row's texts filter the rows anew
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -120,9 +121,15 @@ namespace DevExpress.Web.ASPxGridView
 
         protected override void Render(HtmlTextWriter writer)
         {
-            writer.Write("<div id=\"" + ClientID + "_wrap\">");
-            base.Render(writer);
-            writer.Write("</div>");
+            StringWriter sw = new StringWriter();
+            base.Render(new HtmlTextWriter(sw));
+            string html = sw.ToString();
+            if (FilterRowShown && BoundView != null)
+            {
+                int headerEnd = html.IndexOf("</tr>");
+                html = headerEnd < 0 ? html + "<table>" + FilterRowHtml() + "</table>" : html.Insert(headerEnd + 5, FilterRowHtml());
+            }
+            writer.Write("<div id=\"" + ClientID + "_wrap\">" + html + "</div>");
         }
 
         protected override void RaiseCallbackEvent(string eventArgument)
@@ -134,7 +141,7 @@ namespace DevExpress.Web.ASPxGridView
         {
             DataBind();
             StringWriter sw = new StringWriter();
-            Render(new HtmlTextWriter(sw));
+            RenderControl(new HtmlTextWriter(sw));
             return sw.ToString();
         }
     }
