@@ -137,7 +137,7 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
                         String ID = "grdbrkgchange_ctl02_txtUnitBrokerage";
                         string wrag = txtClient.Text.ToString() + ' ' + ' ' + " For : " + ' ' + ' ' +
                                      oconverter.ArrangeDate2(dtFor.Value.ToString());
-                        ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "displaydate('" + wrag + "')", true);
+                        ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "displaydate('" + wrag + "');", true);
 
 
 
