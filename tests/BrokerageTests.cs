@@ -35,11 +35,13 @@ public class BrokerageTests
     }
 
     [Fact]
-    public void SelectedInstrumentShowsOnlyItsTrades()
+    public void SelectedInstrumentShowsOnlyItsTradesOnTheSettlementDay()
     {
         var page = Site.SignIn().Open(Page);
         Assert.Equal("0|Instruments~2;TCS EQ", page.Callback("__Page", "Instruments~2;TCS EQ"));
-        page.Send(new(Client) { ["Instrument"] = "rdInstrumentSelected" }, "btn_show");
+        // a date after the settlement's is brought back to it
+        page.Send(new(Client) { ["Instrument"] = "rdInstrumentSelected", ["dtFor"] = "20-12-2026" }, "btn_show");
+        Assert.Contains("displaydate('Vikram Rao [VR1001]   For :   10 Dec 2026');", page.Reply.Text);
         Assert.Equal(new[] { "TCS EQ" }, Rows(page).Select(r => r[1]));
     }
 }

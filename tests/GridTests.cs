@@ -28,7 +28,7 @@ public class GridTests
 
         var csv = Export("4");
         Assert.Equal("DpChargeHeadsGrid.csv", csv.FileName);
-        Assert.Equal("Code,Name,Service Tax\r\nSTD,Standard Scheme,Y\r\nPRM,Premium Scheme,Y\r\nSTF,Staff Scheme,N\r\n", csv.Text.Replace("\r\n", "\n").Replace("\n", "\r\n"));
+        Assert.Equal("Code,Name,Service Tax\nSTD,Standard Scheme,Y\nPRM,Premium Scheme,Y\nSTF,Staff Scheme,N\n", csv.Text.Replace("\r\n", "\n"));
         var rtf = Export("3");
         Assert.StartsWith("{\\rtf1", rtf.Text);
         Assert.Contains("\\intbl Premium Scheme\\cell", rtf.Text);

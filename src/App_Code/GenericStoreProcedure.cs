@@ -3,7 +3,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Text;
 
-/// <summary>Calls a stored procedure whose parameters are given as "name|dbtype|size|value|paramtype".</summary>
+/// <summary>Calls a stored procedure whose parameters are given as "name|dbtype|size|value|paramtype".
+/// The values go as text; the procedure's own parameter types take them.</summary>
 public class GenericStoreProcedure
 {
     public enum ParamDBType { Int = 3, adVarChar = 200 }
