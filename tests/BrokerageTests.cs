@@ -21,6 +21,9 @@ public class BrokerageTests
         Assert.Equal(new[] { "2", "INFY EQ", "-400", "1510.50" }, rows[1].Take(4));
         Assert.Equal("3400.1275", rows[2][3]);
 
+        // a cleared box is refused, here and on update
+        Assert.True(page.Send(new() { ["__EVENTTARGET"] = "grdbrkgchange$ctl02$txtUnitBrokerage", ["grdbrkgchange$ctl02$txtUnitBrokerage"] = "" }).Alerts("Please Enter Valid Brokerage!"));
+        Assert.True(page.Send(new(), "btnupdate").Alerts("Please Enter Valid Brokerage!"));
         page.Send(new() { ["__EVENTTARGET"] = "grdbrkgchange$ctl02$txtUnitBrokerage", ["grdbrkgchange$ctl02$txtUnitBrokerage"] = "2.25" });
         Assert.Equal("1498.00", page.Value("grdbrkgchange_ctl02_txtNetRatePerUnit"));
         page.Send(new() { ["__EVENTTARGET"] = "grdbrkgchange$ctl03$txtUnitBrokerage", ["grdbrkgchange$ctl03$txtUnitBrokerage"] = "1.5" });
@@ -39,9 +42,12 @@ public class BrokerageTests
     {
         var page = Site.SignIn().Open(Page);
         Assert.Equal("0|Instruments~2;TCS EQ", page.Callback("__Page", "Instruments~2;TCS EQ"));
+        Site.SignIn().Open(Page); // another user's page leaves this user's pick alone
         // a date after the settlement's is brought back to it
         page.Send(new(Client) { ["Instrument"] = "rdInstrumentSelected", ["dtFor"] = "20-12-2026" }, "btn_show");
         Assert.Contains("displaydate('Vikram Rao [VR1001]   For :   10 Dec 2026');", page.Reply.Text);
         Assert.Equal(new[] { "TCS EQ" }, Rows(page).Select(r => r[1]));
+        page.Send(new(Client) { ["txtClient"] = "D'Souza", ["Instrument"] = "rdInstrumentSelected" }, "btn_show");
+        Assert.Contains("displaydate('D\\u0027Souza   For :", page.Reply.Text);
     }
 }

@@ -16,7 +16,7 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
     Converter oconverter = new Converter();
     DataSet ds = new DataSet();
     string data;
-    private static string Instruments;
+    private string Instruments { get { return (string)Session["BrkgChangeInstruments"]; } set { Session["BrkgChangeInstruments"] = value; } }
     protected void Page_PreInit(Object sender, EventArgs e)
     {
         if (!IsPostBack)
@@ -137,7 +137,7 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
                         String ID = "grdbrkgchange_ctl02_txtUnitBrokerage";
                         string wrag = txtClient.Text.ToString() + ' ' + ' ' + " For : " + ' ' + ' ' +
                                      oconverter.ArrangeDate2(dtFor.Value.ToString());
-                        ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "displaydate('" + wrag + "');", true);
+                        ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "displaydate('" + HttpUtility.JavaScriptStringEncode(wrag) + "');", true);
 
 
 
@@ -226,6 +226,12 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
     {
         string id = ((TextBox)sender).Text.ToString();
         string rowB = ((TextBox)sender).ClientID;
+        decimal brokerage;
+        if (!decimal.TryParse(id, out brokerage))
+        {
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "JJ", "alert('Please Enter Valid Brokerage!');tabindexset('" + rowB + "');", true);
+            return;
+        }
         string[] id1 = rowB.Split('_');
         string nameB = id1[1].ToString();
         int row = Convert.ToInt32(nameB.Substring(3));
@@ -288,6 +294,12 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
             TextBox txtNetRatePerUnit = (TextBox)(row.FindControl("txtNetRatePerUnit"));
             Label lblqty = (Label)(row.FindControl("lblQty"));
             Label lblcaltype = (Label)(row.FindControl("lblcaltype"));
+            decimal brokerage;
+            if (!decimal.TryParse(txtUnitBrokerage.Text, out brokerage))
+            {
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "JJ", "alert('Please Enter Valid Brokerage!');", true);
+                return;
+            }
             if (lblcaltype.Text == "M")
             {
                 ss = "check";
