@@ -40,4 +40,16 @@ public class RatesTests
         Assert.Contains("1/31/2027", p.Html.GetElementById("GvMissingProducts").TextContent);
         Assert.Equal(2L, Site.Query("select count(*) from Trans_INEXClosingRates where INEXClosingRates_Date='2026-12-09'")[0][0]);
     }
+
+    [Theory]
+    [InlineData("/REPORT_ASPX/management/NseSLBMRates.aspx", "Date,Symbol,Series,Rate\n2026-12-09,INFY,EQ,1.2.5\n")]
+    [InlineData("/web/ClosingRates/frm_INEXClosingRates.aspx", "Date,Symbol,ExpiryDate,ClosePrice\n2026-12-09,GOLD1G,2026-12-31,742O.5\n")]
+    public void BadFileIsReportedAndLeavesNoFile(string page, string file)
+    {
+        var upload = Site.RepoPath("src/ExportFiles/Upload");
+        var files = Directory.GetFiles(upload).Length;
+        Assert.True(Import(page, file).Reply.Alerts("File Not Imported. May Be Some Problem With File Format. Please Check Once and ReTry!!!"));
+        Assert.Equal(files, Directory.GetFiles(upload).Length);
+        Assert.False(File.Exists("/tmp/backoffice-sql/rates.csv"));
+    }
 }

@@ -41,6 +41,7 @@ public partial class management_NseSLBMRates : System.Web.UI.Page, System.Web.Se
     protected void BtnSave_Click(object sender, EventArgs e)
     {
         string CSVFilePathName = string.Empty;
+        string files = string.Empty;
         oGenericMethod = new GenericMethod();
         oGenericStoreProcedure = new GenericStoreProcedure();
 
@@ -53,11 +54,11 @@ public partial class management_NseSLBMRates : System.Web.UI.Page, System.Web.Se
             string FileName1 = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
 
             // The location to save to file on the server of your network.
-            CSVFilePathName = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName1);
+            CSVFilePathName = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N"));
             OFDSelectFile.PostedFile.SaveAs(CSVFilePathName);
             FileInfo CSVFileInfo = new FileInfo(CSVFilePathName);
 
-            string files = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName1);
+            files = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName1);
             FileInfo fi = new FileInfo(CSVFilePathName);
 
             string[] onlynewfilesname = new string[3];
@@ -87,7 +88,7 @@ public partial class management_NseSLBMRates : System.Web.UI.Page, System.Web.Se
                     {
                         if (DsBhavCopy.Tables[0].Rows.Count > 0)
                         {
-                            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('" + DsBhavCopy.Tables[0].Rows[0][0].ToString() + "');</script>");
+                            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(DsBhavCopy.Tables[0].Rows[0][0].ToString()) + "');</script>");
                         }
                         if (DsBhavCopy.Tables[1].Rows.Count > 0)
                         {
@@ -111,6 +112,15 @@ public partial class management_NseSLBMRates : System.Web.UI.Page, System.Web.Se
         }
         catch (Exception ex)
         {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript18", "<script language='javascript'>alert('File Not Imported. May Be Some Problem With File Format. Please Check Once and ReTry!!!');</script>");
+            if (File.Exists(CSVFilePathName))
+            {
+                File.Delete(CSVFilePathName);
+            }
+            if (File.Exists(files))
+            {
+                File.Delete(files);
+            }
         }
     }
 }

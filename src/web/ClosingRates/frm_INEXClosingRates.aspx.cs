@@ -42,6 +42,7 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
     protected void BtnSave_Click(object sender, EventArgs e)
     {
         string SaveXml = string.Empty;
+        string destinationFile = string.Empty;
         oGenericMethod = new GenericMethod();
         oGenericStoreProcedure = new GenericStoreProcedure();
         try
@@ -50,10 +51,10 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
             string path = Path.GetExtension(OFDSelectFile.FileName);
             string dirName = System.IO.Path.GetFullPath(this.OFDSelectFile.PostedFile.FileName);
             string fileName = System.IO.Path.GetFileName(this.OFDSelectFile.PostedFile.FileName);
-            SaveXml = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + fileName);
+            SaveXml = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N"));
             OFDSelectFile.PostedFile.SaveAs(SaveXml);
             FileInfo Info = new FileInfo(SaveXml);
-            string destinationFile = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], fileName);
+            destinationFile = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], fileName);
             FileInfo Info1 = new FileInfo(SaveXml);
             string[] objSql1 = new string[3];
             File.Copy(SaveXml, destinationFile, true);
@@ -81,7 +82,7 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
                     {
                         if (dsGL.Tables[0].Rows.Count > 0)
                         {
-                            Page.ClientScript.RegisterStartupScript(GetType(), "JScript14", "<script language='javascript'>alert('" + dsGL.Tables[0].Rows[0][0].ToString() + "');</script>");
+                            Page.ClientScript.RegisterStartupScript(GetType(), "JScript14", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(dsGL.Tables[0].Rows[0][0].ToString()) + "');</script>");
                         }
                         //****missing products
                         if (dsGL.Tables[1].Rows.Count > 0)
@@ -104,7 +105,15 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
         }
         catch (Exception ex)
         {
-
+            Page.ClientScript.RegisterStartupScript(GetType(), "JScript18", "<script language='javascript'>alert('File Not Imported. May Be Some Problem With File Format. Please Check Once and ReTry!!!');</script>");
+            if (File.Exists(SaveXml))
+            {
+                File.Delete(SaveXml);
+            }
+            if (File.Exists(destinationFile))
+            {
+                File.Delete(destinationFile);
+            }
         }
         
     }
