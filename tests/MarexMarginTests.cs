@@ -54,6 +54,20 @@ public class MarexMarginTests
     [Fact]
     public void SaveWithoutFileAsksForOne()
     {
-        Assert.True(Site.SignIn().Open(Page).Send(new(), "BtnSave").Alerts("Please Choose File First!!!"));
+        var page = Site.SignIn().Open(Page);
+        Assert.Contains("<script>PageLoad();</script>", page.Reply.Text);
+        Assert.True(page.Send(new(), "BtnSave").Alerts("Please Choose File First!!!"));
+    }
+
+    [Fact]
+    public void SaveAfterTheSessionEndedStoresNoFile()
+    {
+        var signedIn = Site.SignIn().Open(Page);
+        var upload = Site.RepoPath("src/ExportFiles/Upload");
+        var files = Directory.GetFiles(upload).Length;
+        var reply = new Page(new Site(), Page, signedIn.Reply).Send(new(), "BtnSave", new() { ["OFDSelectFile"] = ("margin.csv", Encoding.ASCII.GetBytes(File1)) });
+        Assert.Contains("SignOff();", reply.Text);
+        Assert.Equal(files, Directory.GetFiles(upload).Length);
+        Assert.False(File.Exists("/tmp/backoffice-sql/margin.csv"));
     }
 }

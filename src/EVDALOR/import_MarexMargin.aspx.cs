@@ -63,7 +63,7 @@ public partial class Import_MarexMargin : System.Web.UI.Page
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "heightL", "<script>height();</script>");
         if (!IsPostBack)
         {
-            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "heightL", "<script>PageLoad();</script>");
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageLoadL", "<script>PageLoad();</script>");
         }
     }
     #region Button Save and other funtions
@@ -75,6 +75,10 @@ public partial class Import_MarexMargin : System.Web.UI.Page
             if (OFDSelectFile.HasFile == false)
             {
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript18", "<script language='javascript'>alert('Please Choose File First!!!');</script>");
+                return;
+            }
+            if (Session["userid"] == null)
+            {
                 return;
             }
 
