@@ -35,4 +35,18 @@ public class DpSlipsTests
         Assert.Empty(Directory.GetFiles("/tmp/backoffice-sql", "*1210.txt_*"));
         Assert.Empty(Directory.GetFiles(Site.RepoPath(".run/work"), "c:*"));
     }
+
+    [Fact]
+    public void ImportAfterTheSessionEndedIsReportedAndLeavesNoFile()
+    {
+        var signedIn = Site.SignIn().Open("/EVDALOR/import_dpslips.aspx");
+        var page = new Page(new Site(), signedIn.Path, signedIn.Reply);
+        page.Send(new(), "BtnImport", new() { ["DMFile"] = ("DM1211.txt", Encoding.ASCII.GetBytes(Dm("10000001 to pool", "INE009A01021"))),
+            ["VERPTFile"] = ("VERPT1211.txt", Encoding.ASCII.GetBytes(Verpt("20000001 pool", "VERIFIED"))) });
+
+        Assert.NotEmpty(page.Value("lblImportStatus"));
+        Assert.Empty(Directory.GetFiles(Site.RepoPath("src/ExportFiles/Upload"), "*1211.txt_*"));
+        Assert.Empty(Directory.GetFiles("/tmp/backoffice-sql", "*1211.txt_*"));
+        Assert.Empty(Directory.GetFiles(Site.RepoPath(".run/work"), "c:*"));
+    }
 }

@@ -28,7 +28,7 @@ public partial class importdpslips : System.Web.UI.Page
     string path1;
     string path_uid;
     string path1_uid;
-    string uid;
+    string uid = Guid.NewGuid().ToString("N");
     string cur_datetime;
     StreamReader strReader;
     StreamReader strReader1;
@@ -80,6 +80,7 @@ public partial class importdpslips : System.Web.UI.Page
    }
    catch (Exception ex)
    {
+       lblImportStatus.Text = ex.Message;
    }
  finally
    {
@@ -109,6 +110,8 @@ public partial class importdpslips : System.Web.UI.Page
                 VERPTFile.Dispose();
                 path1_uid = path1;
                 path_uid = path;
+                try
+                {
                 using (var sr = new StreamReader(path))
                 {
                     ReadFile(path); // file reading for DM file
@@ -136,6 +139,11 @@ public partial class importdpslips : System.Web.UI.Page
                          
                 }
                     ImportFile(txtNewFilePath);
+                }
+                catch (Exception ex)
+                {
+                    lblImportStatus.Text = ex.Message;
+                }
 
                  
                     try
@@ -335,6 +343,7 @@ public partial class importdpslips : System.Web.UI.Page
         catch(Exception excp)
         {
             lblImportStatus.Text = excp.Message;
+            throw;
         }
     }
 
@@ -360,6 +369,7 @@ public partial class importdpslips : System.Web.UI.Page
         catch (Exception excp)
         {
             lblImportStatus.Text = excp.Message;
+            throw;
         }
     }
     
