@@ -26,9 +26,10 @@ public class DpAccountTests
         Assert.NotNull(edit.Html.QuerySelector("#chkpledge[checked]"));
         Assert.Equal("A", edit.Html.QuerySelector("#ddlbasis option[selected]").GetAttribute("value"));
         Assert.Equal("Margin Pledge", edit.Html.QuerySelector("#cmbPRAcType option[selected]").GetAttribute("value"));
+        Site.Execute("update Master_DPAccounts set DPAccounts_CreateUser=7 where DPAccounts_ID=" + id); // created by another user
         edit.Send(new() { ["txtAccountName"] = "Ashoka Margin Pledge A/c" }, "btnupdate");
-        var row = Site.Query("select DPAccounts_AccountName, DPAccounts_ExchangeSegmentID, DPAccounts_AccountType, DPAccounts_DPID from Master_DPAccounts where DPAccounts_ID=" + id).Single();
-        Assert.Equal(new object[] { "Ashoka Margin Pledge A/c", 1, "[MRGINP]", "IN300214" }, row);
+        var row = Site.Query("select DPAccounts_AccountName, DPAccounts_ExchangeSegmentID, DPAccounts_AccountType, DPAccounts_DPID, DPAccounts_CreateUser, DPAccounts_ModifyUser from Master_DPAccounts where DPAccounts_ID=" + id).Single();
+        Assert.Equal(new object[] { "Ashoka Margin Pledge A/c", 1, "[MRGINP]", "IN300214", 7, 1 }, row);
     }
 
     [Fact]

@@ -200,7 +200,7 @@ public partial class management_DPAccount_general : System.Web.UI.Page
             RelationName = "0";
         }
 
-        createuser = HttpContext.Current.Session["userid"].ToString();
+        createuser = "DPAccounts_CreateUser"; // an edit keeps the account's creator
         if (int.Parse(Session["KeyVal"].ToString()) != 0)
         {
             lastmodifyuser = HttpContext.Current.Session["userid"].ToString();
