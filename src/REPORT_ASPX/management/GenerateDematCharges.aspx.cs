@@ -101,28 +101,30 @@ public partial class management_GenerateDematCharges : System.Web.UI.Page, Syste
         DtJournalVoucher.Columns.Remove("GenerateDate");
         string xmldata = oconverter.ConvertDataTableToXML(DtJournalVoucher);
         string MyConnectionString = System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"];
-        SqlConnection mycon = new SqlConnection(MyConnectionString);
-        mycon.Open();
-        SqlCommand ss = new SqlCommand("[xmlJournalVoucherInsert_Update]", mycon);
-        ss.CommandType = CommandType.StoredProcedure;
-        ss.Parameters.AddWithValue("@journalData", xmldata);
-        ss.Parameters.AddWithValue("@createuser", Convert.ToInt32(Session["userid"].ToString()));
-        ss.Parameters.AddWithValue("@finyear", System.Web.HttpContext.Current.Session["LastFinYear"]);
-        ss.Parameters.AddWithValue("@compID", Session["LastCompany"].ToString());
-        ss.Parameters.AddWithValue("@JournalVoucher_Narration", "");
-        ss.Parameters.AddWithValue("@JournalVoucherDetail_TransactionDate", DTBill.Value);
-        ss.Parameters.AddWithValue("@JournalVoucher_SettlementNumber ", "");
-        ss.Parameters.AddWithValue("@JournalVoucher_SettlementType", "");
-        ss.Parameters.AddWithValue("@JournalVoucher_BillNumber", "");
-        ss.Parameters.AddWithValue("@JournalVoucher_Prefix", "NA");
-        ss.Parameters.AddWithValue("@segmentid", Convert.ToInt32(Session["usersegid"].ToString()));
-        ds = new DataSet();
-        SqlDataAdapter sda = new SqlDataAdapter();
-        sda.SelectCommand = ss;
-        ss.CommandTimeout = 0;
-        ds.Reset();
-        sda.Fill(ds);
-        sda.Dispose();
+        using (SqlConnection mycon = new SqlConnection(MyConnectionString))
+        {
+            mycon.Open();
+            SqlCommand ss = new SqlCommand("[xmlJournalVoucherInsert_Update]", mycon);
+            ss.CommandType = CommandType.StoredProcedure;
+            ss.Parameters.AddWithValue("@journalData", xmldata);
+            ss.Parameters.AddWithValue("@createuser", Convert.ToInt32(Session["userid"].ToString()));
+            ss.Parameters.AddWithValue("@finyear", System.Web.HttpContext.Current.Session["LastFinYear"]);
+            ss.Parameters.AddWithValue("@compID", Session["LastCompany"].ToString());
+            ss.Parameters.AddWithValue("@JournalVoucher_Narration", "");
+            ss.Parameters.AddWithValue("@JournalVoucherDetail_TransactionDate", DTBill.Value);
+            ss.Parameters.AddWithValue("@JournalVoucher_SettlementNumber ", "");
+            ss.Parameters.AddWithValue("@JournalVoucher_SettlementType", "");
+            ss.Parameters.AddWithValue("@JournalVoucher_BillNumber", "");
+            ss.Parameters.AddWithValue("@JournalVoucher_Prefix", "NA");
+            ss.Parameters.AddWithValue("@segmentid", Convert.ToInt32(Session["usersegid"].ToString()));
+            ds = new DataSet();
+            SqlDataAdapter sda = new SqlDataAdapter();
+            sda.SelectCommand = ss;
+            ss.CommandTimeout = 0;
+            ds.Reset();
+            sda.Fill(ds);
+            sda.Dispose();
+        }
 
     }
 
