@@ -97,7 +97,7 @@ create function Import_IINXFunds(module text, modifyuser text, excsegmt text, ex
     exchangetrades_companyid text, finyear text)
 returns table ("CashBank_InstrumentDate" date, "CashBankDetail_SettlementNumber" text, "CashBankDetail_Narration" text,
     "CashBankDetail_PaymentAmount" numeric, "CashBankDetail_ReceiptAmount" numeric) language sql as $$
-  select trim(split_part(line, ',', 1))::date, trim(split_part(line, ',', 2)), trim(split_part(line, ',', 3)),
+  select nullif(trim(split_part(line, ',', 1)), '')::date, trim(split_part(line, ',', 2)), trim(split_part(line, ',', 3)),
          coalesce(nullif(trim(split_part(line, ',', 4)), '')::numeric, 0), coalesce(nullif(trim(split_part(line, ',', 5)), '')::numeric, 0)
   from csv_lines(filepath) order by n
 $$;

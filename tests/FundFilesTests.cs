@@ -5,10 +5,10 @@ public class FundFilesTests
 {
     const string Page = "/REPORT_ASPX/management/frmFundFilesIINX.aspx";
 
-    static Reply Import(string date)
+    static Reply Import(string date, string payIn = "150000.50")
     {
         var page = Site.SignIn().Open(Page);
-        var file = "SettlementDate,SettlementNo,Description,PayIn,PayOut\n" + date + ",2026235,Funds pay-in,150000.50,0\n" + date + ",2026236,Funds pay-out,0,82000\n";
+        var file = "SettlementDate,SettlementNo,Description,PayIn,PayOut\n" + date + ",2026235,Funds pay-in," + payIn + ",0\n" + date + ",2026236,Funds pay-out,0,82000\n";
         return page.Send(new() { ["ddlBank"] = "BANK000002", ["txtBank_hidden"] = "BANK000002" }, "BtnSave",
             new() { ["ObligationFile"] = ("Obligation.csv", Encoding.ASCII.GetBytes(file)) });
     }
@@ -32,5 +32,13 @@ public class FundFilesTests
 
         Import("2026-03-20");
         Assert.Equal(1, Site.Query("select CashBank_BRS from Trans_CashBankVouchers order by CashBank_ID desc")[0][0]);
+    }
+
+    [Fact]
+    public void BlankDateImportsWithBrsTwoAndABadFileIsReported()
+    {
+        Assert.True(Import("").Alerts("Import Successfully!"));
+        Assert.Equal(new object[] { DBNull.Value, 2 }, Site.Query("select CashBank_TransactionDate, CashBank_BRS from Trans_CashBankVouchers order by CashBank_ID desc")[0]);
+        Assert.True(Import("2026-12-10", "15O00").Alerts("File Not Imported. May Be Some Problem With File Format. Please Check Once and ReTry!!!"));
     }
 }

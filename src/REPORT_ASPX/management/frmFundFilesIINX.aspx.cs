@@ -44,14 +44,18 @@ public partial class management_frmFundFilesIINX : System.Web.UI.Page, System.We
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "heightL", "<script>height();</script>");
 
         dt2 = oDBEngine.GetDataTable("master_mainaccount", "MainAccount_AccountCode,MainAccount_AccountCode+' - '+MainAccount_Name+' ['+MainAccount_BankAcNumber+']' as AccountNumber", "mainaccount_bankcashtype='Bank' and mainaccount_bankaccounttype='Clearing' and mainaccount_bankcompany='" + System.Web.HttpContext.Current.Session["LastCompany"].ToString().Replace("'", "''") + "' and  mainaccount_exchangesegment=" + Convert.ToInt32(System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim()));
-        ddlBank.DataSource = dt2;
-        ddlBank.DataTextField = "AccountNumber";
-        ddlBank.DataValueField = "MainAccount_AccountCode";
-        ddlBank.DataBind();
+        if (!IsPostBack)
+        {
+            ddlBank.DataSource = dt2;
+            ddlBank.DataTextField = "AccountNumber";
+            ddlBank.DataValueField = "MainAccount_AccountCode";
+            ddlBank.DataBind();
+        }
 
     }
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string strPath = string.Empty;
         try
         {
             if (dt2 != null)
@@ -71,7 +75,7 @@ public partial class management_frmFundFilesIINX : System.Web.UI.Page, System.We
                         // Get the name of the file that is posted by the User.
                         ObligationFileName = System.IO.Path.GetFileName(ObligationFile.PostedFile.FileName);
                         // The location to save to file on the server of your network.
-                        string strPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + ObligationFileName);
+                        strPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N"));
                         ObligationFile.PostedFile.SaveAs(strPath);
                         path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], ObligationFileName);
                         System.IO.File.Copy(strPath, path, true);
@@ -164,20 +168,22 @@ public partial class management_frmFundFilesIINX : System.Web.UI.Page, System.We
 
                                     string MyConnectionString = System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"];
 
-                                    SqlConnection mycon = new SqlConnection(MyConnectionString);
-                                    mycon.Open();
-                                    SqlCommand ss = new SqlCommand("xmlCashBankInsert", mycon);
-                                    ss.CommandType = CommandType.StoredProcedure;
-                                    ss.Parameters.AddWithValue("@cashBankData", xmldata);
-                                    ss.Parameters.AddWithValue("@createuser", Session["userid"].ToString());
-                                    ss.Parameters.AddWithValue("@finyear", Session["LastFinYear"].ToString());
-                                    ss.Parameters.AddWithValue("@compID", System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim());
-                                    ss.Parameters.AddWithValue("@CashBankName", txtBank_hidden.Text.ToString());
-                                    ss.Parameters.AddWithValue("@TDate", Convert.ToDateTime(filterDate).ToString("yyyy-MM-dd"));
-                                    ss.Parameters.AddWithValue("@BRS", check);
+                                    using (SqlConnection mycon = new SqlConnection(MyConnectionString))
+                                    {
+                                        mycon.Open();
+                                        SqlCommand ss = new SqlCommand("xmlCashBankInsert", mycon);
+                                        ss.CommandType = CommandType.StoredProcedure;
+                                        ss.Parameters.AddWithValue("@cashBankData", xmldata);
+                                        ss.Parameters.AddWithValue("@createuser", Session["userid"].ToString());
+                                        ss.Parameters.AddWithValue("@finyear", Session["LastFinYear"].ToString());
+                                        ss.Parameters.AddWithValue("@compID", System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim());
+                                        ss.Parameters.AddWithValue("@CashBankName", txtBank_hidden.Text.ToString());
+                                        ss.Parameters.AddWithValue("@TDate", filterDate == "" ? (object)DBNull.Value : Convert.ToDateTime(filterDate).ToString("yyyy-MM-dd"));
+                                        ss.Parameters.AddWithValue("@BRS", check);
 
-                                    ss.ExecuteNonQuery();
-                                    mycon.Close();
+                                        ss.ExecuteNonQuery();
+                                        mycon.Close();
+                                    }
                                     this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
                                 }
                             }
@@ -212,7 +218,15 @@ public partial class management_frmFundFilesIINX : System.Web.UI.Page, System.We
         }
         catch (Exception Ex)
         {
-
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('File Not Imported. May Be Some Problem With File Format. Please Check Once and ReTry!!!');</script>");
+            if (System.IO.File.Exists(strPath))
+            {
+                System.IO.File.Delete(strPath);
+            }
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
         }
     }
 
