@@ -1,4 +1,4 @@
--- Jobs 4 and 5: NSE SLBM rates and INEX closing rates.
+-- NSE SLBM rates and INEX closing rates.
 create table Master_Equity (
   Equity_SeriesID serial primary key,
   Equity_ExchSegmentID int not null,

@@ -1,4 +1,4 @@
--- Job 1: Marex margin files.
+-- Marex margin files.
 create table Trans_MarexMargin (
   MarexMargin_CompanyID varchar(20) not null,
   MarexMargin_SegmentID int not null,

@@ -1,4 +1,4 @@
--- Job 2: DP slip reports. The page cuts each report into a part file of lines "f1~f2~f3~f4~f5~f6~instruction type".
+-- DP slip reports. The page cuts each report into a part file of lines "f1~f2~f3~f4~f5~f6~instruction type".
 create table Trans_DPSlips (
   DPSlips_ID serial primary key,
   DPSlips_Report varchar(5) not null, -- DM or VERPT

@@ -1,4 +1,4 @@
--- Accounts and vouchers: main accounts (jobs 3 and 6), journal vouchers (job 3), cash/bank vouchers (job 6).
+-- Accounts and vouchers: main accounts, journal vouchers (demat charges), cash/bank vouchers (IINX funds).
 create table Master_MainAccount (
   MainAccount_AccountCode varchar(20) primary key,
   MainAccount_Name varchar(100) not null,

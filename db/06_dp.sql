@@ -1,4 +1,4 @@
--- Depository: charge heads (jobs 3 and 8), NSDL clients (jobs 3 and 7), DP transactions and demat charges (job 3).
+-- Depository: charge heads, NSDL clients, DP transactions and demat charges.
 create table Master_DPCharge (
   DPCharge_ID serial primary key,
   DPCharge_Code varchar(10) not null,

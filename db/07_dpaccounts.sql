@@ -1,4 +1,4 @@
--- Job 9: DP accounts, with the exchange segments and depository participants their search boxes find.
+-- DP accounts, with the exchange segments and depository participants their search boxes find.
 create table Master_ExchangeSegments (
   ExchangeSegment_ID int primary key,
   ExchangeSegment_Name varchar(30) not null

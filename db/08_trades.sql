@@ -1,4 +1,4 @@
--- Job 10: settlements, clients and their cash-market trades (and the commodity trades read for other segments).
+-- Settlements, clients and their cash-market trades (and the commodity trades read for other segments).
 create table Master_Settlements (
   Settlements_Number varchar(7) not null,
   Settlements_TypeSuffix char(1) not null,
