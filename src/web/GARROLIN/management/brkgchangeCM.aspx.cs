@@ -52,10 +52,10 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
         if (System.Web.HttpContext.Current.Session["ExchangeSegmentID"].ToString() == "1")
         {
             dtFor.EditFormatString = oconverter.GetDateFormat("Date");
-            string[,] CloseYear = oDBEngine.GetFieldValue("Master_Settlements", "(cast(Settlements_StartDateTime as varchar)+','+cast(Settlements_FundsPayin as varchar)+','+cast(Settlements_EndDateTime as varchar))", "settlements_Number='" + Session["LastSettNo"].ToString().Substring(0, 7) + "' and settlements_TypeSuffix='" + Session["LastSettNo"].ToString().Substring(7, 1) + "' and Settlements_ExchangeSegmentID='" + System.Web.HttpContext.Current.Session["ExchangeSegmentID"] + "'", 1);
-            if (CloseYear[0, 0] != "n")
+            string[,] settlementDates = oDBEngine.GetFieldValue("Master_Settlements", "(cast(Settlements_StartDateTime as varchar)+','+cast(Settlements_FundsPayin as varchar)+','+cast(Settlements_EndDateTime as varchar))", "settlements_Number='" + Session["LastSettNo"].ToString().Substring(0, 7) + "' and settlements_TypeSuffix='" + Session["LastSettNo"].ToString().Substring(7, 1) + "' and Settlements_ExchangeSegmentID='" + System.Web.HttpContext.Current.Session["ExchangeSegmentID"] + "'", 1);
+            if (settlementDates[0, 0] != "n")
             {
-                string[] split = CloseYear[0, 0].ToString().Split(',');
+                string[] split = settlementDates[0, 0].ToString().Split(',');
                 dtFor.Value = Convert.ToDateTime(split[0]);
                 dtFor.MaxDate = Convert.ToDateTime(split[0]);
                 dtFor.MinDate = Convert.ToDateTime(split[0]);
@@ -135,9 +135,9 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
 
 
                         String ID = "grdbrkgchange_ctl02_txtUnitBrokerage";
-                        string wrag = txtClient.Text.ToString() + ' ' + ' ' + " For : " + ' ' + ' ' +
+                        string heading = txtClient.Text.ToString() + ' ' + ' ' + " For : " + ' ' + ' ' +
                                      oconverter.ArrangeDate2(dtFor.Value.ToString());
-                        ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "displaydate('" + HttpUtility.JavaScriptStringEncode(wrag) + "');", true);
+                        ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "displaydate('" + HttpUtility.JavaScriptStringEncode(heading) + "');", true);
 
 
 
@@ -153,38 +153,37 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
     }
     public void RaiseCallbackEvent(string eventArgument)
     {
-        string data1 = eventArgument.ToString();
-        string[] data11 = data1.Split('~');
-        string str1 = "";
-        string alldata1 = "";
+        string[] parts = eventArgument.Split('~');
+        string ids = "";
+        string idsAndNames = "";
 
-        string[] values = data11[1].Split(',');// ids
+        string[] values = parts[1].Split(',');// ids
         for (int a = 0; a < values.Length; a++)
         {
 
-            if (data11[0] != "OrderNo")
+            if (parts[0] != "OrderNo")
             {
 
-                string[] zid = values[a].Split(';');//grid1row1
-                if (str1 == "")
+                string[] idAndName = values[a].Split(';');//grid1row1
+                if (ids == "")
                 {
 
-                    str1 = (zid[0]);
-                    alldata1 = zid[0] + ";" + zid[1];
+                    ids = idAndName[0];
+                    idsAndNames = idAndName[0] + ";" + idAndName[1];
                 }
                 else
                 {
-                    str1 = str1 + "," + zid[0];
-                    alldata1 = alldata1 + "," + zid[0] + ";" + zid[1];
+                    ids = ids + "," + idAndName[0];
+                    idsAndNames = idsAndNames + "," + idAndName[0] + ";" + idAndName[1];
                 }
             }
         }
 
-        if (data11[0] == "Instruments")
+        if (parts[0] == "Instruments")
         {
 
-            Instruments = str1;
-            data = "Instruments~" + alldata1;
+            Instruments = ids;
+            data = "Instruments~" + idsAndNames;
         }
     }
 
@@ -224,10 +223,10 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
     }
     protected void txtUnitBrokerage_TextChanged(object sender, EventArgs e)
     {
-        string id = ((TextBox)sender).Text.ToString();
+        string brokerageText = ((TextBox)sender).Text.ToString();
         string rowB = ((TextBox)sender).ClientID;
         decimal brokerage;
-        if (!decimal.TryParse(id, out brokerage))
+        if (!decimal.TryParse(brokerageText, out brokerage))
         {
             ScriptManager.RegisterStartupScript(this, this.GetType(), "JJ", "alert('Please Enter Valid Brokerage!');tabindexset('" + rowB + "');", true);
             return;
@@ -235,16 +234,15 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
         string[] id1 = rowB.Split('_');
         string nameB = id1[1].ToString();
         int row = Convert.ToInt32(nameB.Substring(3));
-        int col = Convert.ToInt32(nameB.Substring(3, 1));
 
-        TextBox netamt = (TextBox)((GridView)grdbrkgchange).Rows[row - 2].FindControl("txtNetRatePerUnit");
-        Label lblqty = (Label)((GridView)grdbrkgchange).Rows[row - 2].FindControl("lblQty");
-        Label lblnetrate = (Label)((GridView)grdbrkgchange).Rows[row - 2].FindControl("lblUnitPrice");
-        Label lblcaltype = (Label)((GridView)grdbrkgchange).Rows[row - 2].FindControl("lblcaltype");
+        TextBox netamt = (TextBox)grdbrkgchange.Rows[row - 2].FindControl("txtNetRatePerUnit");
+        Label lblqty = (Label)grdbrkgchange.Rows[row - 2].FindControl("lblQty");
+        Label lblunitprice = (Label)grdbrkgchange.Rows[row - 2].FindControl("lblUnitPrice");
+        Label lblcaltype = (Label)grdbrkgchange.Rows[row - 2].FindControl("lblcaltype");
         string strtext = null;
         if (Convert.ToDecimal(lblqty.Text) < 0)
         {
-            netamt.Text = Convert.ToString(Convert.ToDecimal(id) + Convert.ToDecimal(lblnetrate.Text));
+            netamt.Text = Convert.ToString(Convert.ToDecimal(brokerageText) + Convert.ToDecimal(lblunitprice.Text));
             lblcaltype.Text = "M";
             if (Convert.ToInt32(nameB.Substring(3, 1)) == 0)
             {
@@ -256,14 +254,14 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
                 strtext = id1[0].ToString() + '_' + nameB.Substring(0, 3) + (row + 1) + '_' + id1[2].ToString();
             }
         }
-        else if (Convert.ToDecimal(id) > Convert.ToDecimal(lblnetrate.Text))
+        else if (Convert.ToDecimal(brokerageText) > Convert.ToDecimal(lblunitprice.Text))
         {
             ScriptManager.RegisterStartupScript(this, this.GetType(), "NORECORD2", "NORECORD(2);", true);
             strtext = rowB;
         }
         else
         {
-            netamt.Text = Convert.ToString(-Convert.ToDecimal(id) + Convert.ToDecimal(lblnetrate.Text));
+            netamt.Text = Convert.ToString(-Convert.ToDecimal(brokerageText) + Convert.ToDecimal(lblunitprice.Text));
             lblcaltype.Text = "M";
             if (Convert.ToInt32(nameB.Substring(3, 1)) == 0)
             {
