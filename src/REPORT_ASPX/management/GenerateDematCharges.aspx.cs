@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
-using System.Web.UI.WebControls.WebParts;
 using System.IO;
 using DevExpress.Web.ASPxHtmlEditor;
 using System.Collections.Generic;
