@@ -8,11 +8,9 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
-using System.Web.UI.WebControls.WebParts;
 using System.IO;
 using DevExpress.Web.ASPxHtmlEditor;
 using System.Resources;
-using System.Configuration;
 
 public partial class management_NseSLBMRates : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
@@ -56,12 +54,10 @@ public partial class management_NseSLBMRates : System.Web.UI.Page, System.Web.Se
             // The location to save to file on the server of your network.
             CSVFilePathName = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N"));
             OFDSelectFile.PostedFile.SaveAs(CSVFilePathName);
-            FileInfo CSVFileInfo = new FileInfo(CSVFilePathName);
 
             files = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName1);
-            FileInfo fi = new FileInfo(CSVFilePathName);
 
-            string[] onlynewfilesname = new string[3];
+            string[] parameters = new string[3];
 
             System.IO.File.Copy(CSVFilePathName, files, true);
 
@@ -73,16 +69,16 @@ public partial class management_NseSLBMRates : System.Web.UI.Page, System.Web.Se
                 oGenericMethod = new GenericMethod();
                 if (Session["userid"] != null)
                 {
-                    onlynewfilesname[0] = "Module|" + GenericStoreProcedure.ParamDBType.Int + "|100" + "|SLBM_BhavCopy|" + GenericStoreProcedure.ParamType.Value;
-                    onlynewfilesname[1] = "FilePath|" + GenericStoreProcedure.ParamDBType.Int + "|250" + "|" + files.ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Value;
-                    onlynewfilesname[2] = "ModifyUser|" + GenericStoreProcedure.ParamDBType.Int + "|50" + "|" + Session["userid"].ToString() + "|" + GenericStoreProcedure.ParamType.Value;
-                    DataSet DsBhavCopy = oGenericStoreProcedure.Procedure_DataSet(onlynewfilesname, "SLBM_BhavCopy");
+                    parameters[0] = "Module|" + GenericStoreProcedure.ParamDBType.Int + "|100" + "|SLBM_BhavCopy|" + GenericStoreProcedure.ParamType.Value;
+                    parameters[1] = "FilePath|" + GenericStoreProcedure.ParamDBType.Int + "|250" + "|" + files.ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Value;
+                    parameters[2] = "ModifyUser|" + GenericStoreProcedure.ParamDBType.Int + "|50" + "|" + Session["userid"].ToString() + "|" + GenericStoreProcedure.ParamType.Value;
+                    DataSet DsBhavCopy = oGenericStoreProcedure.Procedure_DataSet(parameters, "SLBM_BhavCopy");
                     ViewState["dataset"] = DsBhavCopy;
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", Session["UserSegID"].ToString() + "~GS_DEBUGSTATE") == 1)
                     {
                         string TimeDebuging = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
                         String ProcedureDebugPath = "../ExportFiles/ServerDebugging/Import_BerkeleyTrades" + TimeDebuging + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(onlynewfilesname, "Import_BerkeleyTrades"), ProcedureDebugPath, false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(parameters, "Import_BerkeleyTrades"), ProcedureDebugPath, false);
                     }
                     if (DsBhavCopy.Tables.Count > 0)
                     {

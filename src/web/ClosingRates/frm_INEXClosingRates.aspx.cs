@@ -20,7 +20,7 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
     private GenericStoreProcedure oGenericStoreProcedure;
     private GenericMethod oGenericMethod;
 
-    #region "sql8.0"
+    #region Prevent Refresh Page
 
     protected void Page_PreInit(Object sender, EventArgs e)
     {
@@ -30,7 +30,7 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
             oDBEngine.Call_CheckPageaccessebility(URL);
         }
     }
-    #endregion "sql8.0"
+    #endregion
     protected void Page_Load(object sender, EventArgs e)
     {
         if (System.Web.HttpContext.Current.Session["userid"] == null)
@@ -41,23 +41,21 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
     }
     protected void BtnSave_Click(object sender, EventArgs e)
     {
-        string SaveXml = string.Empty;
+        string CSVFilePathName = string.Empty;
         string destinationFile = string.Empty;
         oGenericMethod = new GenericMethod();
         oGenericStoreProcedure = new GenericStoreProcedure();
         try
         {
             ///***************open uploaded files***copy on renote server//***same file copy on server              
-            string path = Path.GetExtension(OFDSelectFile.FileName);
+            string Extension = Path.GetExtension(OFDSelectFile.FileName);
             string dirName = System.IO.Path.GetFullPath(this.OFDSelectFile.PostedFile.FileName);
             string fileName = System.IO.Path.GetFileName(this.OFDSelectFile.PostedFile.FileName);
-            SaveXml = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N"));
-            OFDSelectFile.PostedFile.SaveAs(SaveXml);
-            FileInfo Info = new FileInfo(SaveXml);
+            CSVFilePathName = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N"));
+            OFDSelectFile.PostedFile.SaveAs(CSVFilePathName);
             destinationFile = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], fileName);
-            FileInfo Info1 = new FileInfo(SaveXml);
-            string[] objSql1 = new string[3];
-            File.Copy(SaveXml, destinationFile, true);
+            string[] parameters = new string[3];
+            File.Copy(CSVFilePathName, destinationFile, true);
 
             if (OFDSelectFile.HasFile)
             {
@@ -66,17 +64,17 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
                 oGenericMethod = new GenericMethod();
                 if (Session["userid"] != null)
                 {
-                    objSql1[0] = "Module|" + (int)GenericStoreProcedure.ParamDBType.adVarChar + "|100|INEXClosingRates|" + (int)GenericStoreProcedure.ParamType.bytString;
-                    objSql1[1] = "FilePath|" + (int)GenericStoreProcedure.ParamDBType.adVarChar + "|250|" + destinationFile.ToString().Trim() + "|" + (int)GenericStoreProcedure.ParamType.bytString;
-                    objSql1[2] = "ModifyUser|" + (int)GenericStoreProcedure.ParamDBType.adVarChar + "|50|" + Session["userid"].ToString() + "|" + (int)GenericStoreProcedure.ParamType.bytString;
-                    DataSet dsGL = oGenericStoreProcedure.Procedure_DataSet(objSql1, "Import_INEXClosingRates");
+                    parameters[0] = "Module|" + (int)GenericStoreProcedure.ParamDBType.adVarChar + "|100|INEXClosingRates|" + (int)GenericStoreProcedure.ParamType.bytString;
+                    parameters[1] = "FilePath|" + (int)GenericStoreProcedure.ParamDBType.adVarChar + "|250|" + destinationFile.ToString().Trim() + "|" + (int)GenericStoreProcedure.ParamType.bytString;
+                    parameters[2] = "ModifyUser|" + (int)GenericStoreProcedure.ParamDBType.adVarChar + "|50|" + Session["userid"].ToString() + "|" + (int)GenericStoreProcedure.ParamType.bytString;
+                    DataSet dsGL = oGenericStoreProcedure.Procedure_DataSet(parameters, "Import_INEXClosingRates");
                     ViewState["dataset"] = dsGL;
 
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", Session["UserSegID"].ToString() + "~GS_DEBUGSTATE") == 1)
                     {
                         string STime = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
                         string dtLogPath = "../ExportFiles/ServerDebugging/Import_EDF_Trades" + STime + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(objSql1, "Import_EDF_Trades"), dtLogPath, false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(parameters, "Import_EDF_Trades"), dtLogPath, false);
                     }
                     if (dsGL.Tables.Count > 0)
                     {
@@ -93,9 +91,9 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
                         }
                     }
                 }
-                if (File.Exists(SaveXml))
+                if (File.Exists(CSVFilePathName))
                 {
-                    File.Delete(SaveXml);
+                    File.Delete(CSVFilePathName);
                 }
                 if (File.Exists(destinationFile))
                 {
@@ -106,9 +104,9 @@ public partial class management_frm_INEXClosingRates : System.Web.UI.Page, Syste
         catch (Exception ex)
         {
             Page.ClientScript.RegisterStartupScript(GetType(), "JScript18", "<script language='javascript'>alert('File Not Imported. May Be Some Problem With File Format. Please Check Once and ReTry!!!');</script>");
-            if (File.Exists(SaveXml))
+            if (File.Exists(CSVFilePathName))
             {
-                File.Delete(SaveXml);
+                File.Delete(CSVFilePathName);
             }
             if (File.Exists(destinationFile))
             {
