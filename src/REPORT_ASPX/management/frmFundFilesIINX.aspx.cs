@@ -114,9 +114,9 @@ public partial class management_frmFundFilesIINX : System.Web.UI.Page, System.We
                             string startdate = "";
                             string enddate = "";
                             int check;
-                            DateTime convFilterDate = Convert.ToDateTime(null);
-                            DateTime convstartdate = Convert.ToDateTime(null);
-                            DateTime convenddate = Convert.ToDateTime(null);
+                            DateTime convFilterDate = DateTime.MinValue;
+                            DateTime convstartdate = DateTime.MinValue;
+                            DateTime convenddate = DateTime.MinValue;
 
                             if (dsStatus.Rows.Count > 0)
                             {
@@ -155,7 +155,7 @@ public partial class management_frmFundFilesIINX : System.Web.UI.Page, System.We
                                         enddate = "";
                                     }
 
-                                    if (convFilterDate != Convert.ToDateTime(null) && convstartdate != Convert.ToDateTime(null) && convenddate != Convert.ToDateTime(null))
+                                    if (convFilterDate != DateTime.MinValue && convstartdate != DateTime.MinValue && convenddate != DateTime.MinValue)
                                     {
                                         if (convFilterDate >= convstartdate && convFilterDate <= convenddate)
                                         { check = 0; } //Current Year Normal.
