@@ -120,7 +120,7 @@ public partial class Import_MarexMargin : System.Web.UI.Page
                 InputType[5] = "C";
                 InputType[6] = "V";
 
-                InputValue[0] = Convert.ToString(path.ToString().Trim());
+                InputValue[0] = path.Trim();
                 InputValue[1] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
                 InputValue[2] = HttpContext.Current.Session["usersegid"].ToString();
                 InputValue[3] = HttpContext.Current.Session["userid"].ToString();
@@ -179,7 +179,6 @@ public partial class Import_MarexMargin : System.Web.UI.Page
                     {
                         if (dtt.Tables[0].Rows.Count > 0)
                         {
-                            DataTable dt = dtt.Tables[0];
                             ExportToExcel_Generic(dtt.Tables[0], "2007");
 
                         }
