@@ -58,7 +58,7 @@ public partial class management_GenerateDematCharges : System.Web.UI.Page, Syste
     {
         if (ddlaction.SelectedItem.Value.ToString() == "0")
         {
-            Datecal();
+            GenerateCharges();
             if (isProceed)
             {
                 ScriptManager.RegisterStartupScript(this, this.GetType(), "JJ", "alert('Generated Successfully !!');", true);
@@ -211,7 +211,7 @@ public partial class management_GenerateDematCharges : System.Web.UI.Page, Syste
         }
     }
 
-    private void Datecal()
+    private void GenerateCharges()
     {
         Deletion();
 
