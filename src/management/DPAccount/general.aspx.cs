@@ -182,22 +182,22 @@ public partial class management_DPAccount_general : System.Web.UI.Page
     {
         string strstatus = txtName.Text;
         int user_id = Convert.ToInt32(HttpContext.Current.Session["userid"].ToString());
-        string RelationName = txtName_hidden.Text;
+        string ExchangeSegmentID = txtName_hidden.Text;
         
         if (Convert.ToString(rbsegment.SelectedItem.Value) == "S")
         {
-            if (RelationName != null)
+            if (ExchangeSegmentID != null)
             {
-                RelationName = txtName_hidden.Text;
+                ExchangeSegmentID = txtName_hidden.Text;
             }
             else
             {
-                RelationName = "0";
+                ExchangeSegmentID = "0";
             }
         }
         else
         {
-            RelationName = "0";
+            ExchangeSegmentID = "0";
         }
 
         createuser = "DPAccounts_CreateUser"; // an edit keeps the account's creator
@@ -233,7 +233,7 @@ public partial class management_DPAccount_general : System.Web.UI.Page
                                 "DPAccounts_ShortName='" + SqlText(txtACShortName.Text) + "'," +
                                 "DPAccounts_AccountType='" + SqlText(cmbAcType.SelectedItem.Value) + "'," +
                                 "DpAccounts_PledgeType=''," +
-                                "DPAccounts_ExchangeSegmentID='" + SqlText(RelationName) + "', " +
+                                "DPAccounts_ExchangeSegmentID='" + SqlText(ExchangeSegmentID) + "', " +
                                 "DPAccounts_DPID='" + SqlText(txtDPName_hidden.Text) + "'," +
                                 "DPAccounts_ClientID='" + SqlText(txtCLIENTID.Text) + "'," +
                                 "DPAccounts_CMBPID='" + SqlText(txtCMBPID.Text) + "'," +
@@ -254,7 +254,7 @@ public partial class management_DPAccount_general : System.Web.UI.Page
                                 "DPAccounts_ShortName='" + SqlText(txtACShortName.Text) + "'," +
                                 "DPAccounts_AccountType='" + SqlText(cmbAcType.SelectedItem.Value) + "'," +
                                 "DpAccounts_PledgeType='" + SqlText(cmbPRAcType.SelectedItem.Value) + "'," +
-                                "DPAccounts_ExchangeSegmentID='" + SqlText(RelationName) + "', " +
+                                "DPAccounts_ExchangeSegmentID='" + SqlText(ExchangeSegmentID) + "', " +
                                 "DPAccounts_DPID='" + SqlText(txtDPName_hidden.Text) + "'," +
                                 "DPAccounts_ClientID='" + SqlText(txtCLIENTID.Text) + "'," +
                                 "DPAccounts_CMBPID='" + SqlText(txtCMBPID.Text) + "'," +
@@ -278,7 +278,7 @@ public partial class management_DPAccount_general : System.Web.UI.Page
                                 "DPAccounts_ShortName='" + SqlText(txtACShortName.Text) + "'," +
                                 "DPAccounts_AccountType='" + SqlText(cmbAcType.SelectedItem.Value) + "'," +
                                 "DpAccounts_PledgeType=''," +
-                                "DPAccounts_ExchangeSegmentID='" + SqlText(RelationName) + "', " +
+                                "DPAccounts_ExchangeSegmentID='" + SqlText(ExchangeSegmentID) + "', " +
                                 "DPAccounts_DPID='" + SqlText(txtDPName_hidden.Text) + "'," +
                                 "DPAccounts_ClientID='" + SqlText(txtCLIENTID.Text) + "'," +
                                 "DPAccounts_CMBPID='" + SqlText(txtCMBPID.Text) + "'," +
@@ -299,7 +299,7 @@ public partial class management_DPAccount_general : System.Web.UI.Page
                                 "DPAccounts_ShortName='" + SqlText(txtACShortName.Text) + "'," +
                                 "DPAccounts_AccountType='" + SqlText(cmbAcType.SelectedItem.Value) + "'," +
                                 "DpAccounts_PledgeType='" + SqlText(cmbPRAcType.SelectedItem.Value) + "'," +
-                                "DPAccounts_ExchangeSegmentID='" + SqlText(RelationName) + "', " +
+                                "DPAccounts_ExchangeSegmentID='" + SqlText(ExchangeSegmentID) + "', " +
                                 "DPAccounts_DPID='" + SqlText(txtDPName_hidden.Text) + "'," +
                                 "DPAccounts_ClientID='" + SqlText(txtCLIENTID.Text) + "'," +
                                 "DPAccounts_CMBPID='" + SqlText(txtCMBPID.Text) + "'," +
@@ -328,7 +328,7 @@ public partial class management_DPAccount_general : System.Web.UI.Page
                                 "DPAccounts_ShortName='" + SqlText(txtACShortName.Text) + "'," +
                                 "DPAccounts_AccountType='" + SqlText(cmbAcType.SelectedItem.Value) + "'," +
                                 "DpAccounts_PledgeType=''," +
-                                "DPAccounts_ExchangeSegmentID='" + SqlText(RelationName) + "', " +
+                                "DPAccounts_ExchangeSegmentID='" + SqlText(ExchangeSegmentID) + "', " +
                                 "DPAccounts_DPID='" + SqlText(txtDPName_hidden.Text) + "'," +
                                 "DPAccounts_ClientID='" + SqlText(txtCLIENTID.Text) + "'," +
                                 "DPAccounts_CMBPID='" + SqlText(txtCMBPID.Text) + "'," +
@@ -349,7 +349,7 @@ public partial class management_DPAccount_general : System.Web.UI.Page
                                 "DPAccounts_ShortName='" + SqlText(txtACShortName.Text) + "'," +
                                 "DPAccounts_AccountType='" + SqlText(cmbAcType.SelectedItem.Value) + "'," +
                                 "DpAccounts_PledgeType='" + SqlText(cmbPRAcType.SelectedItem.Value) + "'," +
-                                "DPAccounts_ExchangeSegmentID='" + SqlText(RelationName) + "', " +
+                                "DPAccounts_ExchangeSegmentID='" + SqlText(ExchangeSegmentID) + "', " +
                                 "DPAccounts_DPID='" + SqlText(txtDPName_hidden.Text) + "'," +
                                 "DPAccounts_ClientID='" + SqlText(txtCLIENTID.Text) + "'," +
                                 "DPAccounts_CMBPID='" + SqlText(txtCMBPID.Text) + "'," +
@@ -373,7 +373,7 @@ public partial class management_DPAccount_general : System.Web.UI.Page
                                 "DPAccounts_ShortName='" + SqlText(txtACShortName.Text) + "'," +
                                 "DPAccounts_AccountType='" + SqlText(cmbAcType.SelectedItem.Value) + "'," +
                                 "DpAccounts_PledgeType=''," +
-                                "DPAccounts_ExchangeSegmentID='" + SqlText(RelationName) + "', " +
+                                "DPAccounts_ExchangeSegmentID='" + SqlText(ExchangeSegmentID) + "', " +
                                 "DPAccounts_DPID='" + SqlText(txtDPName_hidden.Text) + "'," +
                                 "DPAccounts_ClientID='" + SqlText(txtCLIENTID.Text) + "'," +
                                 "DPAccounts_CMBPID='" + SqlText(txtCMBPID.Text) + "'," +
@@ -394,7 +394,7 @@ public partial class management_DPAccount_general : System.Web.UI.Page
                                 "DPAccounts_ShortName='" + SqlText(txtACShortName.Text) + "'," +
                                 "DPAccounts_AccountType='" + SqlText(cmbAcType.SelectedItem.Value) + "'," +
                                 "DpAccounts_PledgeType='" + SqlText(cmbPRAcType.SelectedItem.Value) + "'," +
-                                "DPAccounts_ExchangeSegmentID='" + SqlText(RelationName) + "', " +
+                                "DPAccounts_ExchangeSegmentID='" + SqlText(ExchangeSegmentID) + "', " +
                                 "DPAccounts_DPID='" + SqlText(txtDPName_hidden.Text) + "'," +
                                 "DPAccounts_ClientID='" + SqlText(txtCLIENTID.Text) + "'," +
                                 "DPAccounts_CMBPID='" + SqlText(txtCMBPID.Text) + "'," +
