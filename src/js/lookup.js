@@ -8,9 +8,10 @@ function lookup(box, key, extra, onPick) {
         list.style.cssText = 'position:absolute;background:#fff;border:1px solid #999;z-index:10';
         box.parentNode.insertBefore(list, box.nextSibling);
     }
-    var xhr = new XMLHttpRequest();
+    var xhr = list.request = new XMLHttpRequest(); // only the newest answer is shown
     xhr.open('GET', '/Lookup.ashx?key=' + key + '&q=' + encodeURIComponent(box.value) + (extra || ''));
     xhr.onload = function () {
+        if (list.request !== xhr) return;
         list.innerHTML = '';
         xhr.responseText.split('\n').forEach(function (line) {
             if (!line) return;
