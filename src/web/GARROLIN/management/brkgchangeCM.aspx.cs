@@ -242,7 +242,7 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
         string strtext = null;
         if (Convert.ToDecimal(lblqty.Text) < 0)
         {
-            netamt.Text = Convert.ToString(Convert.ToDecimal(brokerageText) + Convert.ToDecimal(lblunitprice.Text));
+            netamt.Text = Convert.ToString(brokerage + Convert.ToDecimal(lblunitprice.Text));
             lblcaltype.Text = "M";
             if (Convert.ToInt32(nameB.Substring(3, 1)) == 0)
             {
@@ -254,14 +254,14 @@ public partial class management_brkgchangeCM : System.Web.UI.Page, System.Web.UI
                 strtext = id1[0].ToString() + '_' + nameB.Substring(0, 3) + (row + 1) + '_' + id1[2].ToString();
             }
         }
-        else if (Convert.ToDecimal(brokerageText) > Convert.ToDecimal(lblunitprice.Text))
+        else if (brokerage > Convert.ToDecimal(lblunitprice.Text))
         {
             ScriptManager.RegisterStartupScript(this, this.GetType(), "NORECORD2", "NORECORD(2);", true);
             strtext = rowB;
         }
         else
         {
-            netamt.Text = Convert.ToString(-Convert.ToDecimal(brokerageText) + Convert.ToDecimal(lblunitprice.Text));
+            netamt.Text = Convert.ToString(-brokerage + Convert.ToDecimal(lblunitprice.Text));
             lblcaltype.Text = "M";
             if (Convert.ToInt32(nameB.Substring(3, 1)) == 0)
             {
